@@ -126,8 +126,8 @@ public class PlayerMovement : MonoBehaviour
         // The sphere sweeps from the centre to 0.15 below the controller's bottom.
         float colliderOffset = (controller.height / 2f) - controller.radius + 0.15f; // Collider size without the radius
 
-        // A radius of half the height or more leaves no sweep below the sphere, so the check reports not
-        // grounded.
+        // With a radius of half the height or more the capsule is only a sphere, which this check cannot
+        // use, so it reports not grounded.
         if (controller.radius >= controller.height / 2f)
         {
             Debug.LogError("Controller radius is bigger or equal to half of its height. Radius must be lower for correct ground check.");
