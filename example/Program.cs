@@ -14,7 +14,7 @@ public class Game
     static readonly string[] Axes = { "Horizontal", "Vertical", "Mouse X", "Mouse Y" };
 
     int scene = -1;
-    public Transform player, camera, model;
+    public Transform player, camera;
     public Animator animator;
 
     public Game()
@@ -62,7 +62,7 @@ public class Game
         camera = Child("Camera", player, Vector3.zero);
         camera.gameObject.AddComponent<MouseLook>().playerBody = player;
 
-        model = Child("Model", player, Vector3.zero);
+        Transform model = Child("Model", player, Vector3.zero);
         animator = model.gameObject.AddComponent<Animator>();
         animator.runtimeAnimatorController.layers = new[] { "Base Layer", "Right Hand Layer", "Left Hand Layer" };
         animator.runtimeAnimatorController.curves["IKLeftFootWeight"] = 1f;

@@ -104,8 +104,6 @@ namespace UnityEngine
         public static float Sqrt(float f) => MathF.Sqrt(f);
     }
 
-    public struct Color
-    {
-        public float r, g, b, a;
-    }
+    // Only named by IKFootControl's unused debug drawing.
+    public struct Color { }
 }
