@@ -101,7 +101,7 @@ public class Game
     }
 
     // As the scene loader does, private [SerializeField] fields are set by name.
-    public static void Serialize(object script, string field, object value) =>
+    static void Serialize(object script, string field, object value) =>
         script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(script, value);
 
     // One frame in the engine's order; a scene that was asked for is loaded after it.
@@ -133,6 +133,8 @@ public class Game
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         string verb = words.FirstOrDefault() ?? "";
         string argument = string.Join(" ", words.Skip(1));
+        // An axis name may hold a space, as "Mouse X" does; its value is the last word.
+        string axis = string.Join(" ", words.Skip(1).SkipLast(1));
         MainMenu menu = UnityEngine.Object.FindObjectsOfType<MainMenu>().FirstOrDefault();
         bool inLevel = UnityEngine.Object.FindObjectsOfType<PlayerMovement>().Any();
         if ((verb == "play" || verb == "quit") && words.Length == 1 && menu != null)
@@ -152,10 +154,10 @@ public class Game
             Input.pressed.Add(argument);
             Frame();
         }
-        else if (verb == "axis" && inLevel && words.Length > 2 && Axes.Contains(string.Join(" ", words.Skip(1).SkipLast(1)))
+        else if (verb == "axis" && inLevel && Axes.Contains(axis)
             && float.TryParse(words.Last(), NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
         {
-            Input.axes[string.Join(" ", words.Skip(1).SkipLast(1))] = value;
+            Input.axes[axis] = value;
         }
         else if (verb == "run" && int.TryParse(argument, out int frames) && frames >= 0)
         {
