@@ -85,34 +85,34 @@ public class IKFootControl : MonoBehaviour
         point1.y += maxStepOffset / 2f;
         point2.y += maxStepOffset / 2f;
 
-        RaycastHit hit;
-        bool boxcast = Physics.BoxCast(point1, ankleDimensions, Vector3.down, out hit, transform.parent.rotation, maxHeight, groundLayer);
-        RaycastHit rayHit;
-        bool raycastt = Physics.BoxCast(point2, toesDimensions, Vector3.down, out rayHit, transform.parent.rotation, maxHeight , groundLayer);
+        RaycastHit ankleHit;
+        bool ankleCast = Physics.BoxCast(point1, ankleDimensions, Vector3.down, out ankleHit, transform.parent.rotation, maxHeight, groundLayer);
+        RaycastHit toesHit;
+        bool toesCast = Physics.BoxCast(point2, toesDimensions, Vector3.down, out toesHit, transform.parent.rotation, maxHeight , groundLayer);
 
         hit1 = point1;
         hit2 = point2;
 
-        if (boxcast && raycastt) //Checking if ankle and toes hits ground, returns hit points
+        if (ankleCast && toesCast) //Checking if ankle and toes hits ground, returns hit points
         {
-            hit1.y -= hit.distance;
-            hit2.y -= rayHit.distance;
+            hit1.y -= ankleHit.distance;
+            hit2.y -= toesHit.distance;
         }
 
         // When only one probe hits, both use its distance so the foot stays flat.
-        if (boxcast && !raycastt) // Checking if only ankle hits ground, returns hit points
+        if (ankleCast && !toesCast) // Checking if only ankle hits ground, returns hit points
         {
-            hit1.y -= hit.distance;
-            hit2.y -= hit.distance;
+            hit1.y -= ankleHit.distance;
+            hit2.y -= ankleHit.distance;
         }
 
-        if (!boxcast && raycastt) // Check if only toes hits ground, returns hit points
+        if (!ankleCast && toesCast) // Check if only toes hits ground, returns hit points
         {
-            hit1.y -= rayHit.distance;
-            hit2.y -= rayHit.distance;
+            hit1.y -= toesHit.distance;
+            hit2.y -= toesHit.distance;
         }
 
-        if (!boxcast && !raycastt) // If none hits end function
+        if (!ankleCast && !toesCast) // If none hits end function
         {
             // A zero position means no ground was found, and MoveHips and MoveFeet then keep the
             // animated pose.
