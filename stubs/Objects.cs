@@ -16,11 +16,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (obj is Component component)
-            {
-                component.gameObject.components.Remove(component);
-                return;
-            }
             GameObject gameObject = (GameObject)obj;
             live.Remove(gameObject);
             foreach (Transform child in gameObject.transform.children.ToArray())
