@@ -95,10 +95,11 @@ namespace UnityEngine
                 bool inside = true;
                 for (int i = 0; i < 3; i++)
                 {
-                    inside &= Math.Abs(offset[i]) < extents[i];
+                    bool within = Math.Abs(offset[i]) < extents[i];
+                    inside &= within;
                     if (direction[i] == 0f)
                     {
-                        far = Math.Abs(offset[i]) < extents[i] ? far : -1f;
+                        far = within ? far : -1f;
                         continue;
                     }
                     float enter = (-extents[i] - offset[i]) / direction[i], exit = (extents[i] - offset[i]) / direction[i];
